@@ -16,7 +16,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 using ApplicationConfig;
-using Aspose.Imaging;
+using Document_Viewer.Common;
 using Document_Viewer.Models;
 using DocumentOprations.Models;
 using DocumentOprations.Services;
@@ -24,10 +24,8 @@ using DocumentOprations.ViewModels;
 using System.Windows.Navigation;
 using System.Xml.Linq;
 using LicenseApi;
-using SVG = Aspose.SVG;
 using System.Windows.Markup;
 using Aspose.Pdf;
-using Graphics = Aspose.Page.Drawing.Graphics;
 namespace DocumentOprations.Views
 {
     public partial class MainWindow : Window
@@ -546,6 +544,43 @@ p{{color:#555;}}
             {
                 _lazyPageLock.Release();
             }
+        }
+
+        // Called by the shell page through PreviewScriptBridge: renders the next batch, appends it
+        // to #viewer, then tells the page whether more pages remain.
+        internal async void LoadNextPdfPageBatch()
+        {
+            if (_isLoadingNextBatch || _activePdfDoc == null) return;
+            _isLoadingNextBatch = true;
+            try
+            {
+                string html = await RenderNextPdfPageBatchAsync(PdfNextBatchSize, _previewCts.Token);
+
+                if (_lazyPageCursor >= _lazyTotalPages)
+                {
+                    if (html.Length > 0) AppendToViewer(html);
+                    PreviewBrowser.InvokeScript("__onAllPagesLoaded");
+                }
+                else if (html.Length > 0)
+                {
+                    AppendToViewer(html);
+                    PreviewBrowser.InvokeScript("__onBatchAppended");
+                }
+            }
+            catch (Exception ex)
+            {
+                _logger.WriteLog($"LoadNextPdfPageBatch Error: {ex}");
+            }
+            finally
+            {
+                _isLoadingNextBatch = false;
+            }
+        }
+
+        private void AppendToViewer(string html)
+        {
+            PreviewBrowser.InvokeScript("eval",
+                "document.getElementById('viewer').insertAdjacentHTML('beforeend', " + System.Text.Json.JsonSerializer.Serialize(html) + ");");
         }
 
         // The shell that gets navigated to: initial pages + a JS scroll listener that

@@ -137,10 +137,11 @@ namespace Document_Viewer.Models
             ArgumentNullException.ThrowIfNull(extension);
 
             // Categories are searched in table order, so an extension listed in two categories
-            // resolves to the first.
+            // resolves to the first; an unknown extension gives null.
             return _categories
-                .FirstOrDefault(kvp => kvp.Value.Extensions.Contains(extension.TrimStart('.'), StringComparer.OrdinalIgnoreCase))
-                .Key;
+                .Where(kvp => kvp.Value.Extensions.Contains(extension.TrimStart('.'), StringComparer.OrdinalIgnoreCase))
+                .Select(kvp => (FileCategory?)kvp.Key)
+                .FirstOrDefault();
         }
 
         /// <summary>

@@ -1,6 +1,5 @@
 using System.ComponentModel;
 using Document_Viewer.ViewModels;
-using Document_Viewer.Views;
 using System.Windows;
 using System.Windows.Controls;
 using ApplicationConfig;

@@ -5,7 +5,7 @@ namespace Document_Viewer.ToolDetails
     /// <summary>
     /// Static identity values for the tool, used for titles, identifiers and links.
     /// </summary>
-    public class CToolDetails
+    public class CToolDetails : ApplicationConfig.ITool
     {
         public static string ToolTitle { get; } = "Solrevo Document Viewer";
         public static string ToolName = "Solrevo Document Viewer";
@@ -22,6 +22,9 @@ namespace Document_Viewer.ToolDetails
 
         public static String buyNowLink = "https://solrevo.com/products/document-viewer/buy-online";
         public static String websiteLinks = "https://solrevo.com";
+
+        public int GetToolIndex() => ToolId;
+        public string GetToolName() => ToolName;
     }
 
 }

@@ -2,7 +2,7 @@ using Aspose.Pdf;
 using Aspose.Pdf.Annotations;
 using Aspose.Pdf.Text;
 using Aspose.Words;
-using SolreVo.PDFExtractor;
+using Document_Viewer.Common;
 using System;
 using System.IO;
 using System.Linq;

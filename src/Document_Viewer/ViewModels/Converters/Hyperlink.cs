@@ -3,7 +3,7 @@ using System.Text;
 using System.IO;
 using Aspose.Words;
 using Aspose.Pdf;
-using SolreVo.PDFExtractor;
+using Document_Viewer.Common;
 using Aspose.Pdf.Annotations;
 using Aspose.Pdf.Text;
 using Document = Aspose.Pdf.Document;

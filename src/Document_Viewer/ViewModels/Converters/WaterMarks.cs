@@ -1,3 +1,4 @@
+using Document_Viewer.Common;
 using Document_Viewer.Models;
 using Document_Viewer.Services;
 using LicenseApi;

@@ -1,0 +1,9 @@
+using Document_Viewer.ToolDetails;
+
+namespace ApplicationConfig
+{
+    public static class GetObject
+    {
+        public static ITool GetToolObject() => new CToolDetails();
+    }
+}

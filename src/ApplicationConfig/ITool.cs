@@ -1,0 +1,8 @@
+namespace ApplicationConfig
+{
+    public interface ITool
+    {
+        int GetToolIndex();
+        string GetToolName();
+    }
+}
