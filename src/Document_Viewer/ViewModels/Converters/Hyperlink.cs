@@ -105,9 +105,7 @@ public class Hyperlink
 		{
 			logger.WriteLog("Error extracting hyperlinks: " + ex.Message, 237, "ExtractHyperlinks");
 			ConversionAuditService auditService = new ConversionAuditService();
-			// Audit entries from this class are labelled "Comments -> ext", the same label the
-			// comment extractor uses.
-			auditService.AddEntry(Path.GetFileName(filePath), filePath, outputPath, "Comments -> " + ext, false, ex.ToString());
+			auditService.AddEntry(Path.GetFileName(filePath), filePath, outputPath, "Hyperlinks -> " + ext, false, ex.ToString());
 			throw;
 		}
 		finally
@@ -138,11 +136,11 @@ public class Hyperlink
 			else
 				pageCount = 1;
 
-			// The loop walks every page in pdfDoc.Pages, and pageCount is not used by it. A
-			// non-Pro count can therefore include links beyond page 1 that the writers never
-			// output.
-			foreach (Page page in pdfDoc.Pages)
+			// Only the pages the writers output are counted, so a non-Pro count ignores links
+			// beyond page 1.
+			for (int pageIndex = 1; pageIndex <= Math.Min(pageCount, pdfDoc.Pages.Count); pageIndex++)
 			{
+				Page page = pdfDoc.Pages[pageIndex];
 				foreach (Annotation annotation in page.Annotations)
 				{
 					if (annotation is LinkAnnotation link)
@@ -161,7 +159,7 @@ public class Hyperlink
 		{
 			logger.WriteLog("Error counting hyperlinks: " + ex.Message, 311,"CountHyperlinks");
 			ConversionAuditService auditService = new ConversionAuditService();
-			auditService.AddEntry(Path.GetFileName(filePath), filePath, outputPath, "Comments -> " + ext, false, ex.ToString());
+			auditService.AddEntry(Path.GetFileName(filePath), filePath, outputPath, "Hyperlinks -> " + ext, false, ex.ToString());
 			return 0;
 		}
 	}
@@ -205,7 +203,7 @@ public class Hyperlink
 		{
 			logger.WriteLog(ex.ToString(),362, "SaveAsTxt");
 			ConversionAuditService auditService = new ConversionAuditService();
-			auditService.AddEntry(Path.GetFileName(filePath), filePath, outputPath, "Comments -> " + ext, false, ex.ToString());
+			auditService.AddEntry(Path.GetFileName(filePath), filePath, outputPath, "Hyperlinks -> " + ext, false, ex.ToString());
 		}
 	}
 
@@ -248,7 +246,7 @@ public class Hyperlink
 		{
 			logger.WriteLog(ex.ToString(), 437,"SaveAsDocx");
 			ConversionAuditService auditService = new ConversionAuditService();
-			auditService.AddEntry(Path.GetFileName(filePath), filePath, outputPath, "Comments -> " + ext, false, ex.ToString());
+			auditService.AddEntry(Path.GetFileName(filePath), filePath, outputPath, "Hyperlinks -> " + ext, false, ex.ToString());
 		}
 		finally
 		{
@@ -297,7 +295,7 @@ public class Hyperlink
 		{
 			logger.WriteLog(ex.ToString(), 508, "SaveAsDoc");
 			ConversionAuditService auditService = new ConversionAuditService();
-			auditService.AddEntry(Path.GetFileName(filePath), filePath, outputPath, "Comments -> " + ext, false, ex.ToString());
+			auditService.AddEntry(Path.GetFileName(filePath), filePath, outputPath, "Hyperlinks -> " + ext, false, ex.ToString());
 		}
 		finally
 		{
@@ -372,7 +370,7 @@ public class Hyperlink
 		{
 			logger.WriteLog(ex.ToString(), 630, "SaveAsPdf");
 			ConversionAuditService auditService = new ConversionAuditService();
-			auditService.AddEntry(Path.GetFileName(filePath), filePath, outputPath, "Comments -> " + ext, false, ex.ToString());
+			auditService.AddEntry(Path.GetFileName(filePath), filePath, outputPath, "Hyperlinks -> " + ext, false, ex.ToString());
 		}
 		finally
 		{
@@ -410,7 +408,7 @@ public class Hyperlink
 		{
 			logger.WriteLog(ex.ToString(), 702, "SaveNoLinksAsDocx");
 			ConversionAuditService auditService = new ConversionAuditService();
-			auditService.AddEntry(Path.GetFileName(filepath), filepath, outputPath, "Comments -> " + ext, false, ex.ToString());
+			auditService.AddEntry(Path.GetFileName(filepath), filepath, outputPath, "Hyperlinks -> " + ext, false, ex.ToString());
 		}
 		finally
 		{
@@ -432,7 +430,7 @@ public class Hyperlink
 		{
 			logger.WriteLog(ex.ToString(), 747, "SaveNoLinksAsDoc");
 			ConversionAuditService auditService = new ConversionAuditService();
-			auditService.AddEntry(Path.GetFileName(filepath), filepath, outputPath, "Comments -> " + ext, false, ex.ToString());
+			auditService.AddEntry(Path.GetFileName(filepath), filepath, outputPath, "Hyperlinks -> " + ext, false, ex.ToString());
 		}
 		finally
 		{
@@ -458,7 +456,7 @@ public class Hyperlink
 		{
 			logger.WriteLog(ex.ToString(), 801, "SaveNoLinksAsPdf");
 			ConversionAuditService auditService = new ConversionAuditService();
-			auditService.AddEntry(Path.GetFileName(filepath), filepath, outputPath, "Comments -> " + ext, false, ex.ToString());
+			auditService.AddEntry(Path.GetFileName(filepath), filepath, outputPath, "Hyperlinks -> " + ext, false, ex.ToString());
 		}
 		finally
 		{

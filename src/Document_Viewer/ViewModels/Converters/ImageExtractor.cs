@@ -113,7 +113,7 @@ namespace Document_Viewer.ViewModels.Converters
                 // written before the rethrow, so the caller still gets the original exception.
                 string auditMsg = "ImageExtractor error: " + ex.Message;
                 ConversionAuditService auditService = new ConversionAuditService();
-                auditService.AddEntry(Path.GetFileName(pdfPath), pdfPath, outputFolder, $"Comments -> {targetFormats}", false, auditMsg);
+                auditService.AddEntry(Path.GetFileName(pdfPath), pdfPath, outputFolder, $"Images -> {string.Join(", ", targetFormats ?? Array.Empty<string>())}", false, auditMsg);
                 WriteLog(logger, auditMsg);
                 throw;
             }
@@ -130,7 +130,7 @@ namespace Document_Viewer.ViewModels.Converters
                     catch (Exception ex)
                     {
                         ConversionAuditService auditService = new ConversionAuditService();
-                        auditService.AddEntry(Path.GetFileName(pdfPath), pdfPath, outputFolder, $"Comments -> {targetFormats}", false, ex.Message);
+                        auditService.AddEntry(Path.GetFileName(pdfPath), pdfPath, outputFolder, $"Images -> {string.Join(", ", targetFormats ?? Array.Empty<string>())}", false, ex.Message);
                     }
 
                     pdf = null;
@@ -229,7 +229,7 @@ namespace Document_Viewer.ViewModels.Converters
                                     $"Failed to save image {imageCounter} as {format}: {ex.Message}";
                                 
                                 ConversionAuditService auditService = new ConversionAuditService();
-                                auditService.AddEntry(fileName, fileName, imageFolder, $"Comments -> {extension}", false, msg);
+                                auditService.AddEntry(fileName, fileName, imageFolder, $"Images -> {extension}", false, msg);
 
                                 WriteLog(
                                             logger,
@@ -249,7 +249,7 @@ namespace Document_Viewer.ViewModels.Converters
                             $"Failed to process page {pageNumber}: {ex.Message}";
 
                         ConversionAuditService auditService = new ConversionAuditService();
-                        auditService.AddEntry(fileName, fileName, imageFolder, $"Comments -> {extension}", false, msg);
+                        auditService.AddEntry(fileName, fileName, imageFolder, $"Images -> {extension}", false, msg);
                         WriteLog(
                                     logger,
                                     msg);
@@ -317,7 +317,8 @@ namespace Document_Viewer.ViewModels.Converters
         {
             try
             {
-                // Only these five names are accepted. "jpg" and "jpeg" share the Jpeg encoder.
+                // Only these names are accepted. "jpg" and "jpeg" share the Jpeg encoder, and "tif"
+                // and "tiff" the Tiff encoder.
                 switch (format)
                 {
                     case "png":
@@ -333,6 +334,7 @@ namespace Document_Viewer.ViewModels.Converters
                     case "gif":
                         return ImageFormat.Gif;
 
+                    case "tif":
                     case "tiff":
                         return ImageFormat.Tiff;
 
