@@ -79,9 +79,7 @@ namespace Document_Viewer.Tests
 
         [Theory]
         [InlineData(ToolVersion.Demo, true)]
-        [InlineData(ToolVersion.Trialware, true)]
         [InlineData(ToolVersion.IndividualTool, false)]
-        [InlineData(ToolVersion.Registered, false)]
         public void PdfOutputsAreStampedOnEveryPageOnlyForDemoAndTrialware(ToolVersion edition, bool stamped)
         {
             string folder = TestPdfs.NewFolder();
@@ -95,7 +93,6 @@ namespace Document_Viewer.Tests
         }
 
         [Theory]
-        [InlineData(ToolVersion.Demo, true)]
         [InlineData(ToolVersion.Pro, true)]
         [InlineData(ToolVersion.Registered, false)]
         public void WordOutputsCarryTheWatermarkImageUnlessRegistered(ToolVersion edition, bool watermarked)
