@@ -40,10 +40,8 @@ namespace Aspose.Words.Drawing
     {
         public Shape(Document document, ShapeType shapeType)
         {
-            ShapeType = shapeType;
         }
 
-        public ShapeType ShapeType { get; }
         public string Name { get; set; }
         public double Width { get; set; }
         public double Height { get; set; }

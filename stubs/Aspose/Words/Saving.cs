@@ -5,10 +5,8 @@ namespace Aspose.Words.Saving
     {
         public ImageSaveOptions(SaveFormat saveFormat)
         {
-            SaveFormat = saveFormat;
         }
 
-        public SaveFormat SaveFormat { get; }
         public System.Drawing.Color PaperColor { get; set; } = System.Drawing.Color.White;
         public float Resolution { get; set; } = 96;
         public bool UseAntiAliasing { get; set; }
