@@ -1,8 +1,6 @@
-// Renderer stand-in for Aspose.Pdf.Devices: no PDF renderer is served here, so a page "renders"
-// as a white PNG of the page's size at the given resolution, with nothing drawn on it.
-using SixLabors.ImageSharp;
-using SixLabors.ImageSharp.PixelFormats;
-using System;
+// Stand-in for Aspose.Pdf.Devices, handing on to PDFtoImage (PDFium): a page renders as a PNG of
+// that page of the file its document was opened from, with its password, at the given resolution.
+using PDFtoImage;
 using System.IO;
 
 namespace Aspose.Pdf.Devices
@@ -28,10 +26,9 @@ namespace Aspose.Pdf.Devices
 
         public void Process(Page page, Stream output)
         {
-            int width = (int)Math.Round(page.Width * _resolution.Value / 72.0);
-            int height = (int)Math.Round(page.Height * _resolution.Value / 72.0);
-            using var image = new Image<Rgb24>(width, height, new Rgb24(255, 255, 255));
-            image.SaveAsPng(output);
+            Document document = page.Document;
+            Conversion.SavePng(output, File.OpenRead(document.Path), page.Number - 1, false, document.Password,
+                new RenderOptions(Dpi: _resolution.Value));
         }
     }
 }

@@ -19,6 +19,8 @@ namespace Aspose.Pdf
     public sealed partial class Document : IDisposable
     {
         internal readonly PdfDocument Source;
+        // The file and password an opened document came from, for the renderer (Devices.cs).
+        internal readonly string Path, Password;
 
         public PageCollection Pages { get; }
         public DocumentInfo Info { get; }
@@ -42,6 +44,8 @@ namespace Aspose.Pdf
                 options.Password = password;
 
             Source = PdfDocument.Open(path, options);
+            Path = path;
+            Password = password;
             Pages = new PageCollection(this);
             Info = new DocumentInfo(Source.Information);
             for (int number = 1; number <= Source.NumberOfPages; number++)
@@ -75,7 +79,7 @@ namespace Aspose.Pdf
                 if (number < 1 || number > Items.Count)
                     throw new IndexOutOfRangeException($"Page {number} is out of range 1..{Items.Count}.");
 
-                return Items[number - 1] ??= new Page(number, _document.Source.GetPage(number));
+                return Items[number - 1] ??= new Page(number, _document.Source.GetPage(number)) { Document = _document };
             }
         }
 
@@ -107,15 +111,12 @@ namespace Aspose.Pdf
         {
             Number = number;
             Source = source;
-            Width = source?.Width ?? A4Width;
-            Height = source?.Height ?? A4Height;
             if (source != null)
                 Annotations.AddRange(source.GetAnnotations().Select(Annotation.FromPdf));
         }
 
         public int Number { get; }
-        internal double Width { get; }
-        internal double Height { get; }
+        internal Document Document { get; init; }
         public List<Annotation> Annotations { get; } = new List<Annotation>();
         public List<Text.TextFragment> Paragraphs { get; } = new List<Text.TextFragment>();
 
