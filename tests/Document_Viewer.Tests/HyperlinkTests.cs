@@ -61,6 +61,34 @@ namespace Document_Viewer.Tests
         }
 
         [Fact]
+        public void ADamagedLinkIsAnErrorNotThePlaceholder()
+        {
+            string folder = TestPdfs.NewFolder();
+            string pdf = TestPdfs.WithAnnotations(Path.Combine(folder, "damaged.pdf"),
+                "<< /Type /Annot /Subtype /Link /Rect [72 700 300 720] /A << /S /URI /URI (https://example.com/a) >> >>",
+                "<< /Type /Annot /Subtype /Link /A << /S /URI /URI (https://example.com/b) >> >>");
+            string txt = Path.Combine(folder, "damaged.txt");
+
+            Assert.ThrowsAny<Exception>(() => Hyperlink.ExtractHyperlinks(pdf, txt, "txt", Logger, null, ToolVersion.Demo));
+            Assert.False(File.Exists(txt));
+        }
+
+        [Theory]
+        [InlineData("txt")]
+        [InlineData("pdf")]
+        public void AFailedSaveThrowsInsteadOfReturningAnEarlierRunsFile(string ext)
+        {
+            string folder = TestPdfs.NewFolder();
+            string pdf = LinkedPdf(folder);
+            string output = Path.Combine(folder, "found." + ext);
+            File.WriteAllText(output, "from an earlier run");
+
+            // Held open with no sharing, as another program would, so the save cannot write.
+            using (new FileStream(output, FileMode.Open, FileAccess.Read, FileShare.None))
+                Assert.ThrowsAny<IOException>(() => Hyperlink.ExtractHyperlinks(pdf, output, ext, Logger, null, ToolVersion.Demo));
+        }
+
+        [Fact]
         public void UnsupportedFormatThrowsAndIsAuditedAsHyperlinks()
         {
             string folder = TestPdfs.NewFolder();

@@ -66,6 +66,19 @@ namespace Document_Viewer.Tests
             return Write(path, objects, "");
         }
 
+        /// <summary>Hand-written: one page holding the given annotation dictionaries.</summary>
+        public static string WithAnnotations(string path, params string[] annotations)
+        {
+            var objects = new List<string>
+            {
+                "<< /Type /Catalog /Pages 2 0 R >>",
+                "<< /Type /Pages /Kids [3 0 R] /Count 1 >>",
+                $"<< /Type /Page /Parent 2 0 R /MediaBox [0 0 595 842] /Annots [{string.Join(" ", annotations.Select((a, i) => $"{i + 4} 0 R"))}] >>"
+            };
+            objects.AddRange(annotations);
+            return Write(path, objects, "");
+        }
+
         /// <summary>Hand-written, encrypted with the standard security handler (revision 2, RC4
         /// 40-bit): one page showing the text, opened by the password.</summary>
         public static string Encrypted(string path, string password, string text)

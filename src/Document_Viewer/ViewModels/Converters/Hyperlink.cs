@@ -12,8 +12,8 @@ namespace Document_Viewer.ViewModels.Converters;
 
 /// <summary>
 /// Extracts URI link targets from a PDF's link annotations and saves them as txt, doc, docx or pdf.
-/// Unlike the comment extractor, most save helpers here log and audit failures without rethrowing.
-/// A failed save therefore surfaces only through the File.Exists check after it.
+/// Like the comment extractor, the save helpers log and audit a failure and rethrow it to the
+/// caller.
 /// </summary>
 public class Hyperlink
 {
@@ -51,8 +51,7 @@ public class Hyperlink
 			else
 				pdfDoc = new Document(filePath, password);
 
-			// A count of zero selects the placeholder writers below. A counting failure also
-			// returns 0, so it too produces the placeholder file rather than an error.
+			// A count of zero selects the placeholder writers below. A counting failure is rethrown.
 			int linkCount = CountHyperlinks(pdfDoc, logger, m_ToolVersion,filePath, ext, outputPath);
 
 			if (linkCount == 0)
@@ -92,8 +91,8 @@ public class Hyperlink
 				}
 			}      
 
-			// The only failure signal for save helpers that swallow their exceptions. It does not
-			// detect a stale file left from an earlier run at the same path.
+			// Save helpers rethrow on failure, but this check also catches a save that returned
+			// without writing.
 			if (!File.Exists(outputPath))
 			{
 				logger.WriteLog("Hyperlink extraction completed but  output file was not created: ", 222, "ExtractHyperlinks");
@@ -110,6 +109,7 @@ public class Hyperlink
 		}
 		finally
 		{
+			pdfDoc?.Dispose();
 			pdfDoc = null;
 			// Unlike the comment extractor, this uses an optimised, non-blocking, non-compacting
 			// collection with no second pass.
@@ -119,8 +119,8 @@ public class Hyperlink
 	}
 
 	/// <summary>
-	/// Counts links with a non-blank URI. Returns 0 when pdfDoc is null or when any exception
-	/// occurs.
+	/// Counts links with a non-blank URI. Returns 0 when pdfDoc is null; any exception is logged,
+	/// audited and rethrown.
 	/// </summary>
 	private static int CountHyperlinks(Document pdfDoc,LogGenerator logger,LicenseApi.ToolVersion toolversion,string filePath,string ext,string outputPath)
 	{
@@ -160,7 +160,7 @@ public class Hyperlink
 			logger.WriteLog("Error counting hyperlinks: " + ex.Message, 311,"CountHyperlinks");
 			ConversionAuditService auditService = new ConversionAuditService();
 			auditService.AddEntry(Path.GetFileName(filePath), filePath, outputPath, "Hyperlinks -> " + ext, false, ex.ToString());
-			return 0;
+			throw;
 		}
 	}
 
@@ -204,6 +204,7 @@ public class Hyperlink
 			logger.WriteLog(ex.ToString(),362, "SaveAsTxt");
 			ConversionAuditService auditService = new ConversionAuditService();
 			auditService.AddEntry(Path.GetFileName(filePath), filePath, outputPath, "Hyperlinks -> " + ext, false, ex.ToString());
+			throw;
 		}
 	}
 
@@ -247,6 +248,7 @@ public class Hyperlink
 			logger.WriteLog(ex.ToString(), 437,"SaveAsDocx");
 			ConversionAuditService auditService = new ConversionAuditService();
 			auditService.AddEntry(Path.GetFileName(filePath), filePath, outputPath, "Hyperlinks -> " + ext, false, ex.ToString());
+			throw;
 		}
 		finally
 		{
@@ -296,6 +298,7 @@ public class Hyperlink
 			logger.WriteLog(ex.ToString(), 508, "SaveAsDoc");
 			ConversionAuditService auditService = new ConversionAuditService();
 			auditService.AddEntry(Path.GetFileName(filePath), filePath, outputPath, "Hyperlinks -> " + ext, false, ex.ToString());
+			throw;
 		}
 		finally
 		{
@@ -359,28 +362,27 @@ public class Hyperlink
 						}
 					}
 				}
-				// Watermarking and saving run once per source page, inside the page loop. With
-				// several pages the file is saved repeatedly, and AddPdfWatermark is called again
-				// on the same outputDoc each time.
-				WaterMarks.AddPdfWatermark(outputDoc, toolversion, ApplicationConfig.GetObject.GetToolObject().GetToolName(), logger);
-				outputDoc.Save(outputPath, SaveFormat.Pdf);
 			}
+			WaterMarks.AddPdfWatermark(outputDoc, toolversion, ApplicationConfig.GetObject.GetToolObject().GetToolName(), logger);
+			outputDoc.Save(outputPath, SaveFormat.Pdf);
 		}
 		catch (Exception ex)
 		{
 			logger.WriteLog(ex.ToString(), 630, "SaveAsPdf");
 			ConversionAuditService auditService = new ConversionAuditService();
 			auditService.AddEntry(Path.GetFileName(filePath), filePath, outputPath, "Hyperlinks -> " + ext, false, ex.ToString());
+			throw;
 		}
 		finally
 		{
+			outputDoc?.Dispose();
 			outputDoc = null;
 		}
 	}
 
 	/// <summary>
-	/// Unlike the other placeholder writers, a failure here is logged but not added to the audit
-	/// trail.
+	/// Unlike the other placeholder writers, a failure here is logged and rethrown but left to the
+	/// caller to audit.
 	/// </summary>
 	private static void SaveNoLinksAsTxt(string text, string outputPath, LogGenerator logger,string filepath,string ext)
 	{
@@ -391,6 +393,7 @@ public class Hyperlink
 		catch(Exception ex)
 		{
 			logger.WriteLog(ex.ToString(), 668, "SaveNoLinksAsTxt");
+			throw;
 		}	
 	}
 
@@ -409,6 +412,7 @@ public class Hyperlink
 			logger.WriteLog(ex.ToString(), 702, "SaveNoLinksAsDocx");
 			ConversionAuditService auditService = new ConversionAuditService();
 			auditService.AddEntry(Path.GetFileName(filepath), filepath, outputPath, "Hyperlinks -> " + ext, false, ex.ToString());
+			throw;
 		}
 		finally
 		{
@@ -431,6 +435,7 @@ public class Hyperlink
 			logger.WriteLog(ex.ToString(), 747, "SaveNoLinksAsDoc");
 			ConversionAuditService auditService = new ConversionAuditService();
 			auditService.AddEntry(Path.GetFileName(filepath), filepath, outputPath, "Hyperlinks -> " + ext, false, ex.ToString());
+			throw;
 		}
 		finally
 		{
@@ -457,9 +462,11 @@ public class Hyperlink
 			logger.WriteLog(ex.ToString(), 801, "SaveNoLinksAsPdf");
 			ConversionAuditService auditService = new ConversionAuditService();
 			auditService.AddEntry(Path.GetFileName(filepath), filepath, outputPath, "Hyperlinks -> " + ext, false, ex.ToString());
+			throw;
 		}
 		finally
 		{
+			document?.Dispose();
 			document = null;
 		}
 	}
