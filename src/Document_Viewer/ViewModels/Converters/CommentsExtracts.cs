@@ -143,6 +143,7 @@ public class CommentsExtracts
 		}
 		finally
 		{
+			document?.Dispose();
 			document = null;
 
 			// Collect, wait for finalizers, then collect again, so objects freed by finalizers are

@@ -154,8 +154,8 @@ namespace Document_Viewer.ViewModels.Converters
 
         /// <summary>
         /// Saves each image placement on the processed pages as fileName_N plus the extension. Any
-        /// exception that escapes the body is discarded, so the caller's loop carries on as if this
-        /// format succeeded.
+        /// exception that escapes the body is rethrown, so the caller's loop logs this format as
+        /// failed and carries on.
         /// </summary>
         private static void ExtractImagesToFormat(Document pdf, string imageFolder, string fileName, string extension, ImageFormat imageFormat, string format, LogGenerator logger, ToolVersion m_ToolVersion)
         {
@@ -275,7 +275,7 @@ namespace Document_Viewer.ViewModels.Converters
                 Console.WriteLine(completeMsg);
                 WriteLog(logger, completeMsg);
             }
-            catch (Exception) { }
+            catch (Exception) { throw; }
         }
 
         private static Document LoadDocument(string pdfPath, string password)

@@ -140,6 +140,7 @@ namespace Document_Viewer.ViewModels.Converters
             }
             finally
             {
+                pdfDoc?.Dispose();
                 pdfDoc = null;
             }
         }

@@ -67,6 +67,7 @@ namespace Document_Viewer.ViewModels.Converters
             }
             finally
             {
+                pdfDoc?.Dispose();
                 pdfDoc = null;
 
                 // Runs on success and on failure, after the document reference is dropped.
@@ -208,7 +209,7 @@ namespace Document_Viewer.ViewModels.Converters
                         {
                             Console.WriteLine(
                                 "Error extracting text from " +
-                                "page " + page.Number + ": " +
+                                "page " + pageNumber + ": " +
                                 ex.Message);
 
                             // One failing page stops the whole conversion. This differs from image
@@ -277,7 +278,7 @@ namespace Document_Viewer.ViewModels.Converters
                     }
                     catch (Exception ex)
                     {
-                        Console.WriteLine("Error extracting page " + page.Number + ": " + ex.Message);
+                        Console.WriteLine("Error extracting page " + pageNumber + ": " + ex.Message);
                         throw;
                     }
                     finally
@@ -347,7 +348,7 @@ namespace Document_Viewer.ViewModels.Converters
                     }
                     catch (Exception ex)
                     {
-                        Console.WriteLine("Error extracting page " + page.Number + ": " + ex.Message);
+                        Console.WriteLine("Error extracting page " + pageNumber + ": " + ex.Message);
                         throw;
                     }
                     finally
