@@ -104,8 +104,10 @@ namespace DocumentOprations.Views
                 SuppressScriptErrors(PreviewBrowser);
                 Loaded += MainWindow_Loaded;
             }
-            catch
+            catch (Exception ex)
             {
+                _logger?.WriteLog($"MainWindow Error: {ex}");
+                throw;
             }
         }
         private async void MainWindow_Loaded(object sender, RoutedEventArgs e)
@@ -393,7 +395,7 @@ p{{color:#555;}}
                 // as the user scrolls).
                 if (ext == "pdf")
                 {
-                    await LoadPdfPreviewLazyAsync(path, token);
+                    await LoadPdfPreviewLazyAsync(path, password, token);
                 }
                 else
                 {
@@ -417,25 +419,25 @@ p{{color:#555;}}
         }
 
         // ================= PDF: PER-PAGE LAZY RENDERING =================
-        private async Task LoadPdfPreviewLazyAsync(string path, CancellationToken token)
+        private async Task LoadPdfPreviewLazyAsync(string path, string password, CancellationToken token)
         {
             try
             {
                 // Load the document on a background thread - Aspose.PDF's constructor
                 // is a synchronous disk read and would otherwise block the UI thread.
-                await Task.Run(() =>
+                Document loaded = await Task.Run(() =>
                 {
                     token.ThrowIfCancellationRequested();
-                    // This assignment happens on a worker thread. The field is read again on the
-                    // UI thread only after the await, which is what makes the Pages.Count read
-                    // below see the loaded document.
-                    _activePdfDoc = new Document(path);
+                    // The document is opened on a worker thread and only handed to the field on
+                    // the UI thread after the await, once the selection is known to be current.
+                    return string.IsNullOrWhiteSpace(password) ? new Document(path) : new Document(path, password);
                 }, token);
 
                 // If the selection changed while the file was loading, the new selection has
-                // already reset the lazy state. Returning here keeps this stale load from
-                // overwriting it.
-                if (token.IsCancellationRequested) return;
+                // already reset the lazy state. Disposing and returning here keeps this stale load
+                // from overwriting it.
+                if (token.IsCancellationRequested) { loaded.Dispose(); return; }
+                _activePdfDoc = loaded;
 
                 _lazyDocKind = "pdf";
                 _lazyTotalPages = _activePdfDoc.Pages.Count;
@@ -529,8 +531,9 @@ p{{color:#555;}}
                 }, token);
 
                 // The cursor only advances after the whole batch has rendered; if cancellation or
-                // an error interrupts the loop, the cursor stays put, and a later call starts
-                // again from the same first page.
+                // an error interrupts the loop, or the selection changed meanwhile, the cursor
+                // stays put, and a later call starts again from the same first page.
+                if (token.IsCancellationRequested) return "";
                 _lazyPageCursor = end;
 
                 return sb.ToString();
