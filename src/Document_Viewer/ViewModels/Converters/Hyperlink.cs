@@ -22,7 +22,6 @@ public class Hyperlink
 		Document pdfDoc = null;
 		try
 		{
-			ConversionAuditService auditService = new ConversionAuditService();
 			if (string.IsNullOrWhiteSpace(filePath))
 				throw new ArgumentException("PDF file path is required.", nameof(filePath));
 
