@@ -11,7 +11,6 @@ namespace Document_Viewer.Services
         /// </summary>
         public static string GetLogFilePath(string fileName)
         {
-            string logFilePath = null;
             try
             {
                 string dllPath = Assembly.GetExecutingAssembly().Location;
@@ -24,8 +23,7 @@ namespace Document_Viewer.Services
                     Directory.CreateDirectory(logsFolder);
                 }
 
-                logFilePath = Path.Combine(logsFolder, fileName);
-                return logFilePath;
+                return Path.Combine(logsFolder, fileName);
             }
             catch
             {
